@@ -1,0 +1,25 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// The number of keys found in this attempt, on screen.
+/// </summary>
+public class KeyBundle : MonoBehaviour
+{
+    private TextMeshProUGUI _text;
+
+    private void Awake()
+    {
+        _text = GetComponent<TextMeshProUGUI>();
+    }
+
+    public void CollectKeys(int keysCount)
+    {
+        _text.text = keysCount.ToString();
+    }
+
+    public void RemoveKeys()
+    {
+        _text.text = "0";
+    }
+}
