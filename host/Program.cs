@@ -1,8 +1,7 @@
 // The start program: it does the engine's own part for the game's scripts. It builds the scenes
-// with the objects and inspector fields they need, loads StageSelection, runs about 50 ticks a
-// second and turns each line of standard input into a key press or a button click.
+// with their objects and inspector fields, loads StageSelection, runs about 50 ticks a second and
+// takes each line of standard input as a key press or a click (see README).
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -19,15 +18,14 @@ public static class Program
     public static void Main()
     {
         Start();
-        var lines = new ConcurrentQueue<string>();
-        Task reader = Task.Run(() =>
+        Task<string> line = Task.Run(Console.ReadLine);
+        while (!line.IsCompleted || line.Result != null)
         {
-            string line;
-            while ((line = Console.ReadLine()) != null) lines.Enqueue(line);
-        });
-        while (!reader.IsCompleted || !lines.IsEmpty)
-        {
-            while (lines.TryDequeue(out string line)) Handle(line);
+            if (line.IsCompleted)
+            {
+                Handle(line.Result);
+                line = Task.Run(Console.ReadLine);
+            }
             Engine.Tick(0.02f);
             Thread.Sleep(20);
         }
@@ -52,22 +50,18 @@ public static class Program
         SceneManager.LoadScene("StageSelection");
     }
 
-    /// <summary>
-    /// A KeyCode name presses that key for a tick. "Type.Method [int]" or "Type#n.Method [int]"
-    /// calls that public method on the first (or n-th, from 0) live object of the type, as a click
-    /// on a button wired to it would; an int for an object parameter picks the n-th live one.
-    /// </summary>
+    // "R" presses R for a tick; "Type.Method [int]" or "Type#n.Method [int]" calls the method on the
+    // first (n-th, from 0) live object of the type; an int for an object parameter picks the n-th one.
     public static void Handle(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0) return;
-        if (Enum.IsDefined(typeof(KeyCode), words[0]))
-        {
-            Engine.Press(Enum.Parse<KeyCode>(words[0]));
-            return;
-        }
         try
         {
+            if (Enum.IsDefined(typeof(KeyCode), words[0]))
+            {
+                Engine.Press(Enum.Parse<KeyCode>(words[0]));
+                return;
+            }
             Match match = Regex.Match(words[0], @"^(\w+)(?:#(\d+))?\.(\w+)$");
             Type type = Type.GetType(match.Groups[1].Value);
             Object target = Object.FindObjectsOfType(type)[match.Groups[2].Success ? int.Parse(match.Groups[2].Value) : 0];
@@ -85,8 +79,7 @@ public static class Program
 
     private static void BuildStageSelection()
     {
-        BuildCameraAndWhitePanel();
-        var manager = new GameObject("stage_selection", typeof(StageSelectionManager)).GetComponent<StageSelectionManager>();
+        var manager = BuildMenu<StageSelectionManager>("stage_selection");
         manager.NextLevelButton = Child(manager.gameObject, "next", typeof(Button));
         manager.PrevLevelButton = Child(manager.gameObject, "prev", typeof(Button));
         manager.StageNameText = Child(manager.gameObject, "stage_name", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
@@ -95,10 +88,17 @@ public static class Program
 
     private static void BuildLevelSelection()
     {
-        BuildCameraAndWhitePanel();
-        var manager = new GameObject("level_selection", typeof(LevelSelectionManager), typeof(Animator));
-        manager.GetComponent<LevelSelectionManager>().StageTitle = Child(manager, "title", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        Child(manager, "levels", typeof(GridLayoutGroup));
+        var manager = BuildMenu<LevelSelectionManager>("level_selection");
+        manager.gameObject.AddComponent<Animator>();
+        manager.StageTitle = Child(manager.gameObject, "title", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+        Child(manager.gameObject, "levels", typeof(GridLayoutGroup));
+    }
+
+    private static T BuildMenu<T>(string name) where T : Component
+    {
+        new GameObject("camera", typeof(Camera));
+        Object.Instantiate(Resources.Load("WhitePanel") as GameObject);
+        return new GameObject(name).AddComponent<T>();
     }
 
     private static void BuildLevel(int keysNumber)
@@ -119,12 +119,6 @@ public static class Program
             key.transform.position = new Vector3(2 * i, 4, 0);
             key.GetComponent<Key>().Index = i;
         }
-    }
-
-    private static void BuildCameraAndWhitePanel()
-    {
-        new GameObject("camera", typeof(Camera));
-        Object.Instantiate(Resources.Load("WhitePanel") as GameObject);
     }
 
     private static GameObject Child(GameObject parent, string name, params Type[] components)

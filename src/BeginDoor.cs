@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The door the players come out of.
-/// </summary>
 public class BeginDoor : MonoBehaviour
 {
     private Animator _animator;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A point the camera shows instead of the active player while it is active.
-/// </summary>
 public class CameraTarget : MonoBehaviour
 {
     public bool IsActive { get; private set; }

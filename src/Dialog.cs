@@ -2,9 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 
-/// <summary>
-/// A yes/no dialog. Its buttons call Yes and No.
-/// </summary>
 public class Dialog : MonoBehaviour
 {
     private Action _onYes;

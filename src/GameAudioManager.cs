@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays the sound effects. Lives on the "GameAudioManager" prefab beside GameMusicManager and uses
-/// its first AudioSource; the music uses the second.
+/// Plays the sound effects on the first AudioSource of the prefab it shares with GameMusicManager.
 /// </summary>
 public class GameAudioManager : MonoBehaviour
 {

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// The stages and their levels, read once from the "game_data" resource.
-/// </summary>
 public class GameData
 {
     private static GameData _instance;

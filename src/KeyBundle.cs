@@ -1,9 +1,6 @@
 using TMPro;
 using UnityEngine;
 
-/// <summary>
-/// The number of keys found in this attempt, on screen.
-/// </summary>
 public class KeyBundle : MonoBehaviour
 {
     private TextMeshProUGUI _text;

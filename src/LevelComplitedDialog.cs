@@ -3,9 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shown when a level is finished: the keys found, and Next, Restart and Menu buttons.
-/// </summary>
 public class LevelComplitedDialog : MonoBehaviour
 {
     private GameManager _gameManager;

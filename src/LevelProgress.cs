@@ -1,3 +1,5 @@
+using System.Numerics;
+
 /// <summary>
 /// The keys found in a level: bit i of KeysData is set when the key with Index i is found.
 /// </summary>
@@ -7,16 +9,7 @@ public class LevelProgress
 
     public int KeysCount
     {
-        get
-        {
-            int count = 0;
-            for (int data = KeysData; data != 0; data &= data - 1)
-            {
-                count++;
-            }
-
-            return count;
-        }
+        get { return BitOperations.PopCount((uint)KeysData); }
     }
 
     public bool IsKeyFound(int index)

@@ -1,8 +1,5 @@
 using System;
 
-/// <summary>
-/// The contents of a localization JSON file: key/value pairs.
-/// </summary>
 [Serializable]
 public class LocalizationData
 {

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The level's screen canvas: dialogs, panels and the key bundle are placed on it.
-/// </summary>
 public class MainCanvas : MonoBehaviour
 {
     public static MainCanvas Instance { get; private set; }

@@ -6,20 +6,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerData
 {
-    private static PlayerData _instance;
-
-    public static PlayerData Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = new PlayerData();
-            }
-
-            return _instance;
-        }
-    }
+    public static PlayerData Instance { get; } = new PlayerData();
 
     public LevelProgress GetLevelProgress(int stageNumber, int levelNumber)
     {

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Spawns a player at each child spawn point, in order.
-/// </summary>
 public class PlayersStartSpawner : MonoBehaviour
 {
     private List<Player> _players = new List<Player>();

@@ -1,6 +1,3 @@
-/// <summary>
-/// Whether a stage is opened, and the keys found in all its levels.
-/// </summary>
 public class StageProgress
 {
     public bool IsStageOpened;

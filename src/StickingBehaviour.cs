@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Tells when the player sticks to a surface, with the contact normal, and when it comes off.
-/// </summary>
 public class StickingBehaviour : MonoBehaviour
 {
     public event Action<Vector2> OnSticked;

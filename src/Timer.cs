@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Measures game time from its creation.
-/// </summary>
 public class Timer
 {
     private float _startTime;

@@ -8,120 +8,86 @@ using System.Reflection;
 using System.Text;
 using System.Text.Json;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public static class Resources
 {
-    public static class Resources
+    private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+    public static T Load<T>(string path) where T : Object => Load(path) as T ?? (Load(path) as GameObject)?.GetComponent<T>();
+
+    // path.json is a TextAsset, path.wav an AudioClip, path.prefab a GameObject template: a line
+    // a component, "[child/]Type [field=path[,path]]...", each path naming a resource.
+    public static Object Load(string path)
     {
-        private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        if (loaded.TryGetValue(path, out Object asset)) return asset;
+        string file = Path.Combine(AppContext.BaseDirectory, "Resources", path), name = Path.GetFileName(path);
+        if (File.Exists(file + ".json")) asset = new TextAsset { name = name, text = File.ReadAllText(file + ".json") };
+        else if (File.Exists(file + ".wav")) asset = new AudioClip { name = name, length = WavLength(File.ReadAllBytes(file + ".wav")) };
+        else if (File.Exists(file + ".prefab")) asset = Prefab(name, File.ReadAllLines(file + ".prefab"));
+        return loaded[path] = asset;
+    }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            Object asset = Load(path);
-            return asset as T ?? (asset as GameObject)?.GetComponent<T>();
-        }
+    // The data chunk's size over the byte rate.
+    private static float WavLength(byte[] wav)
+    {
+        int chunk = 12;
+        while (Encoding.ASCII.GetString(wav, chunk, 4) != "data") chunk += 8 + BitConverter.ToInt32(wav, chunk + 4);
+        return BitConverter.ToInt32(wav, chunk + 4) / (float)BitConverter.ToInt32(wav, 28);
+    }
 
-        /// <summary>
-        /// path.json is a TextAsset, path.wav an AudioClip, path.prefab a GameObject template:
-        /// a line a component, "[child/]Type [field=path[,path]]...", the fields naming resources.
-        /// </summary>
-        public static Object Load(string path)
+    private static GameObject Prefab(string name, string[] lines)
+    {
+        Engine.loadingTemplate = true;
+        var root = new GameObject(name);
+        foreach (string[] words in lines.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length > 0))
         {
-            if (loaded.TryGetValue(path, out Object asset)) return asset;
-            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            string name = Path.GetFileName(path);
-            if (File.Exists(file + ".json"))
-                asset = new TextAsset { name = name, text = File.ReadAllText(file + ".json") };
-            else if (File.Exists(file + ".wav"))
-                asset = new AudioClip { name = name, length = WavLength(File.ReadAllBytes(file + ".wav")) };
-            else if (File.Exists(file + ".prefab"))
-                asset = Prefab(name, File.ReadAllLines(file + ".prefab"));
-            return loaded[path] = asset;
-        }
-
-        private static float WavLength(byte[] wav)
-        {
-            int chunk = 12;
-            while (Encoding.ASCII.GetString(wav, chunk, 4) != "data") chunk += 8 + BitConverter.ToInt32(wav, chunk + 4);
-            return BitConverter.ToInt32(wav, chunk + 4) / (float)BitConverter.ToInt32(wav, 28);
-        }
-
-        private static GameObject Prefab(string name, string[] lines)
-        {
-            Engine.loadingTemplate = true;
-            try
+            string[] path = words[0].Split('/');
+            Transform target = path.Length > 1 ? root.transform.Find(path[0]) : root.transform;
+            if (target is null)
             {
-                var root = new GameObject(name);
-                foreach (string[] words in lines.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Where(w => w.Length > 0))
-                {
-                    GameObject target = root;
-                    string[] path = words[0].Split('/');
-                    if (path.Length > 1)
-                    {
-                        Transform child = root.transform.Find(path[0]);
-                        if (child is null)
-                        {
-                            child = new GameObject(path[0]).transform;
-                            child.parent = root.transform;
-                        }
-                        target = child.gameObject;
-                    }
-                    Type type = new[] { "", "UnityEngine.", "UnityEngine.UI.", "TMPro." }
-                        .Select(ns => typeof(Resources).Assembly.GetType(ns + path[path.Length - 1])).First(t => t != null);
-                    Component component = target.Add(type);
-                    foreach (string[] field in words.Skip(1).Select(w => w.Split('=')))
-                    {
-                        FieldInfo info = type.GetField(field[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                        Object[] values = field[1].Split(',').Select(Load).ToArray();
-                        if (!info.FieldType.IsArray) info.SetValue(component, values[0]);
-                        else
-                        {
-                            Array array = Array.CreateInstance(info.FieldType.GetElementType(), values.Length);
-                            Array.Copy(values, array, values.Length);
-                            info.SetValue(component, array);
-                        }
-                    }
-                }
-                return root;
+                target = new GameObject(path[0]).transform;
+                target.parent = root.transform;
             }
-            finally
+            Type type = new[] { "", "UnityEngine.", "UnityEngine.UI.", "TMPro." }
+                .Select(ns => typeof(Resources).Assembly.GetType(ns + path.Last())).First(t => t != null);
+            Component component = target.gameObject.Add(type);
+            foreach (string[] field in words.Skip(1).Select(w => w.Split('=')))
             {
-                Engine.loadingTemplate = false;
+                FieldInfo info = type.GetField(field[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                Object[] values = field[1].Split(',').Select(Load).ToArray();
+                Array array = Array.CreateInstance(info.FieldType.GetElementType() ?? info.FieldType, values.Length);
+                Array.Copy(values, array, values.Length);
+                info.SetValue(component, info.FieldType.IsArray ? array : values[0]);
             }
         }
+        Engine.loadingTemplate = false;
+        return root;
     }
+}
 
-    /// <summary>Kept in playerprefs.json beside the program, written on every change.</summary>
-    public static class PlayerPrefs
+// Kept in playerprefs.json beside the program, written on every change.
+public static class PlayerPrefs
+{
+    private static string FilePath => Path.Combine(AppContext.BaseDirectory, "playerprefs.json");
+
+    private static Dictionary<string, int> Read() => File.Exists(FilePath)
+        ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath))
+        : new Dictionary<string, int>();
+
+    public static int GetInt(string key, int defaultValue = 0) => Read().TryGetValue(key, out int value) ? value : defaultValue;
+
+    public static void SetInt(string key, int value)
     {
-        private static string FilePath { get { return Path.Combine(AppContext.BaseDirectory, "playerprefs.json"); } }
-
-        private static Dictionary<string, int> Read()
-        {
-            return File.Exists(FilePath)
-                ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath))
-                : new Dictionary<string, int>();
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Read().TryGetValue(key, out int value) ? value : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Dictionary<string, int> prefs = Read();
-            prefs[key] = value;
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(prefs));
-        }
-
-        public static void DeleteAll() { File.Delete(FilePath); }
+        Dictionary<string, int> prefs = Read();
+        prefs[key] = value;
+        File.WriteAllText(FilePath, JsonSerializer.Serialize(prefs));
     }
 
-    public static class JsonUtility
-    {
-        public static T FromJson<T>(string json)
-        {
-            return JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true });
-        }
-    }
+    public static void DeleteAll() => File.Delete(FilePath);
+}
+
+public static class JsonUtility
+{
+    public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true });
 }

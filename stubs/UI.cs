@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI parts (UnityEngine.UI, TMPro) and the audio namespace (UnityEngine.Audio):
-// only the members the scripts use; a change that would show on screen is printed.
+// Stand-in for Unity's UI parts (UnityEngine.UI, TMPro) and UnityEngine.Audio: only what the
+// scripts use; a change that would show on screen is printed.
 namespace UnityEngine.UI
 {
     public class Button : Behaviour
@@ -8,7 +8,7 @@ namespace UnityEngine.UI
 
         public bool interactable
         {
-            get { return _interactable; }
+            get => _interactable;
             set { _interactable = value; Show("interactable " + value); }
         }
     }
@@ -24,7 +24,7 @@ namespace TMPro
 
         public string text
         {
-            get { return _text; }
+            get => _text;
             set { _text = value; Show("text " + value); }
         }
     }
@@ -32,6 +32,6 @@ namespace TMPro
 
 namespace UnityEngine.Audio
 {
-    /// <summary>Placeholder: only its namespace is used.</summary>
+    // Placeholder: only its namespace is used.
     public class AudioMixer : Object { }
 }

@@ -1,374 +1,304 @@
 // Stand-in for the Unity engine (UnityEngine), not the engine itself: only the members that the
-// game's scripts call, with Unity's meaning. Nothing is drawn: what would change on screen is
-// printed as a line ("object: what"), see Engine.Print.
+// game's scripts call, with Unity's meaning. Nothing is drawn: a change that would show on screen
+// is printed as a line "object: change".
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public class Object
 {
-    public class Object
+    public string name;
+    internal bool destroyed;
+
+    // A destroyed object equals null and is false, as in Unity.
+    public static bool operator ==(Object a, Object b)
     {
-        public string name;
-        internal bool destroyed;
-
-        // A destroyed object equals null and is false, as in Unity.
-        public static bool operator ==(Object a, Object b)
-        {
-            bool aIsNull = a is null || a.destroyed, bIsNull = b is null || b.destroyed;
-            return aIsNull || bIsNull ? aIsNull && bIsNull : ReferenceEquals(a, b);
-        }
-
-        public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return o != null; }
-        public override bool Equals(object other) { return ReferenceEquals(this, other); }
-        public override int GetHashCode() { return base.GetHashCode(); }
-
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return Engine.Clone(original, parent, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Engine.Clone(original, null, position);
-        }
-
-        public static void Destroy(Object obj, float t = 0f)
-        {
-            if (t > 0)
-                Engine.Schedule(null, t, () => Destroy(obj));
-            else if (obj is GameObject gameObject)
-                gameObject.DestroyTree();
-            else if (obj is Component component && !(obj is Transform))
-            {
-                component.destroyed = true;
-                component.gameObject.components.Remove(component);
-            }
-        }
-
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Engine.Objects.SelectMany(o => o.components).Where(type.IsInstanceOfType).ToArray();
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            (target as GameObject ?? ((Component)target).gameObject).kept = true;
-        }
+        bool aIsNull = a is null || a.destroyed, bIsNull = b is null || b.destroyed;
+        return aIsNull || bIsNull ? aIsNull && bIsNull : ReferenceEquals(a, b);
     }
 
-    public sealed class GameObject : Object
+    public static bool operator !=(Object a, Object b) => !(a == b);
+    public static implicit operator bool(Object o) => o != null;
+    public override bool Equals(object other) => ReferenceEquals(this, other);
+    public override int GetHashCode() => base.GetHashCode();
+    public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, null);
+    public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, null);
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, position);
+
+    public static void Destroy(Object obj, float t = 0f)
     {
-        internal readonly List<Component> components = new List<Component>();
-        internal bool kept;
-
-        public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name, params Type[] components)
-        {
-            this.name = name;
-            Add(typeof(Transform));
-            if (!Engine.loadingTemplate) Engine.Objects.Add(this);
-            foreach (Type type in components) AddComponent(type);
-        }
-
-        public GameObject gameObject { get { return this; } }
-        public Transform transform { get { return (Transform)components[0]; } }
-        public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
-        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-
-        public Component AddComponent(Type type)
-        {
-            Component component = Add(type);
-            Engine.Awake(new[] { component });
-            return component;
-        }
-
-        /// <summary>Adds without Awake. A RectTransform takes the place of the plain Transform.</summary>
-        internal Component Add(Type type)
-        {
-            var component = (Component)Activator.CreateInstance(type);
-            component.gameObject = this;
-            component.name = name;
-            if (component is Transform && components.Count > 0) components[0] = component;
-            else components.Add(component);
-            return component;
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) Engine.Call(behaviour, methodName, value);
-        }
-
-        internal void DestroyTree()
-        {
-            destroyed = true;
-            components.ForEach(c => c.destroyed = true);
-            foreach (Transform child in transform) child.gameObject.DestroyTree();
-            transform.parent = null;
-            Engine.Objects.Remove(this);
-        }
+        if (t > 0) Engine.Schedule(null, t, () => Destroy(obj));
+        else if (obj is GameObject gameObject) gameObject.DestroyTree();
     }
 
-    public class Component : Object
+    public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+    public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+    public static Object[] FindObjectsOfType(Type type) => Engine.Objects.SelectMany(o => o.components).Where(type.IsInstanceOfType).ToArray();
+    public static void DontDestroyOnLoad(Object target) => (target as GameObject ?? ((Component)target).gameObject).kept = true;
+}
+
+public sealed class GameObject : Object
+{
+    internal readonly List<Component> components = new List<Component>();
+    internal bool kept;
+
+    public GameObject() : this("New Game Object") { }
+
+    public GameObject(string name, params Type[] components)
     {
-        public GameObject gameObject { get; internal set; }
-        public Transform transform { get { return gameObject.transform; } }
-        public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return transform.Tree().SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
-        }
-
-        internal void Show(string what) { Engine.Print(gameObject.name + ": " + what); }
+        this.name = name;
+        Add(typeof(Transform));
+        if (!Engine.loadingTemplate) Engine.Objects.Add(this);
+        foreach (Type type in components) AddComponent(type);
     }
 
-    public class Behaviour : Component
+    public GameObject gameObject => this;
+    public Transform transform => (Transform)components[0];
+    public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+    public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+    public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+    public Component AddComponent(Type type)
     {
-        public bool enabled = true;
+        Component component = Add(type);
+        Engine.Awake(new[] { component });
+        return component;
     }
 
-    public class MonoBehaviour : Behaviour
+    // Without Awake. A RectTransform takes the place of the plain Transform.
+    internal Component Add(Type type)
     {
-        [NonSerialized] internal bool started;
+        var component = (Component)Activator.CreateInstance(type);
+        component.gameObject = this;
+        component.name = name;
+        if (component is Transform && components.Count > 0) components[0] = component;
+        else components.Add(component);
+        return component;
+    }
 
-        public void Invoke(string methodName, float time)
+    public void SendMessage(string methodName, object value)
+    {
+        foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>()) Engine.Call(behaviour, methodName, value);
+    }
+
+    internal void DestroyTree()
+    {
+        destroyed = true;
+        components.ForEach(c => c.destroyed = true);
+        foreach (Transform child in transform) child.gameObject.DestroyTree();
+        transform.parent = null;
+        Engine.Objects.Remove(this);
+    }
+}
+
+public class Component : Object
+{
+    public GameObject gameObject { get; internal set; }
+    public Transform transform => gameObject.transform;
+    public T GetComponent<T>() => gameObject.GetComponent<T>();
+    public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+    public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+    public T[] GetComponentsInChildren<T>() => transform.Tree().SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
+    internal void Show(string change) => Console.WriteLine(gameObject.name + ": " + change);
+}
+
+public class Behaviour : Component
+{
+    public bool enabled = true;
+}
+
+public class MonoBehaviour : Behaviour
+{
+    [NonSerialized] internal bool started;
+
+    public void Invoke(string methodName, float time) => Engine.Schedule(this, time, () => Engine.Call(this, methodName));
+    public Coroutine StartCoroutine(string methodName) => Engine.Start(this, (IEnumerator)Engine.Call(this, methodName), methodName);
+    public Coroutine StartCoroutine(IEnumerator routine) => Engine.Start(this, routine, null);
+    public void StopCoroutine(string methodName) => Engine.Stop(c => c.owner == this && c.name == methodName);
+    public void StopAllCoroutines() => Engine.Stop(c => c.owner == this && c.routine != null);
+}
+
+public class Transform : Component, IEnumerable
+{
+    public Vector3 position;
+    public Vector3 eulerAngles;
+    internal Vector3 scale = new Vector3(1, 1, 1);
+    [NonSerialized] private Transform _parent;
+    [NonSerialized] internal List<Transform> children = new List<Transform>();
+
+    public Vector3 localScale
+    {
+        get => scale;
+        set { scale = value; Show("scale " + value); }
+    }
+
+    public Vector3 up => new Vector3((float)-Math.Sin(eulerAngles.z * Math.PI / 180), (float)Math.Cos(eulerAngles.z * Math.PI / 180), 0);
+
+    public Transform parent
+    {
+        get => _parent;
+        set
         {
-            Engine.Schedule(this, time, () => Engine.Call(this, methodName));
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return Engine.Start(this, (IEnumerator)Engine.Call(this, methodName), methodName);
-        }
-
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine, null); }
-
-        public void StopCoroutine(string methodName)
-        {
-            Engine.Routines.Where(c => c.owner == this && c.name == methodName).ToList().ForEach(c => c.stopped = true);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.Routines.Where(c => c.owner == this && c.routine != null).ToList().ForEach(c => c.stopped = true);
+            _parent?.children.Remove(this);
+            _parent = value;
+            value?.children.Add(this);
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public int childCount => children.Count;
+    public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
+    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+    public void SetSiblingIndex(int index)
     {
-        public Vector3 position;
-        public Vector3 eulerAngles;
-        internal Vector3 scale = new Vector3(1, 1, 1);
-        [NonSerialized] private Transform _parent;
-        [NonSerialized] internal List<Transform> children = new List<Transform>();
-
-        public Vector3 localScale
-        {
-            get { return scale; }
-            set { scale = value; Show("scale " + value); }
-        }
-
-        public Vector3 up
-        {
-            get
-            {
-                double angle = eulerAngles.z * Math.PI / 180;
-                return new Vector3((float)-Math.Sin(angle), (float)Math.Cos(angle), 0);
-            }
-        }
-
-        public Transform parent
-        {
-            get { return _parent; }
-            set
-            {
-                _parent?.children.Remove(this);
-                _parent = value;
-                value?.children.Add(this);
-            }
-        }
-
-        public int childCount { get { return children.Count; } }
-        public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent is null) return;
-            _parent.children.Remove(this);
-            _parent.children.Insert(Math.Min(index, _parent.children.Count), this);
-        }
-
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-
-        internal IEnumerable<Transform> Tree()
-        {
-            return new[] { this }.Concat(children.SelectMany(c => c.Tree()));
-        }
+        if (_parent is null) return;
+        _parent.children.Remove(this);
+        _parent.children.Insert(Math.Min(index, _parent.children.Count), this);
     }
 
-    public class RectTransform : Transform { }
+    public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+    internal IEnumerable<Transform> Tree() => new[] { this }.Concat(children.SelectMany(c => c.Tree()));
+}
 
-    public class Camera : Behaviour
-    {
-        public static Camera main { get { return FindObjectOfType<Camera>(); } }
-    }
+public class RectTransform : Transform { }
+public class SpriteRenderer : Behaviour { }
+public class Collider2D : Behaviour { }
 
-    public class Animator : Behaviour
-    {
-        public void SetTrigger(string name) { Show("trigger " + name); }
-        public void SetBool(string name, bool value) { Show(name + " = " + value); }
-        public void SetFloat(string name, float value) { Show(name + " = " + value.ToString(CultureInfo.InvariantCulture)); }
-    }
+public class Camera : Behaviour
+{
+    public static Camera main => FindObjectOfType<Camera>();
+}
 
-    public class AudioSource : Behaviour
-    {
-        public AudioClip clip;
+public class Animator : Behaviour
+{
+    public void SetTrigger(string name) => Show("trigger " + name);
+    public void SetBool(string name, bool value) => Show(name + " = " + value);
+    public void SetFloat(string name, float value) => Show(name + " = " + value.ToString(CultureInfo.InvariantCulture));
+}
 
-        // A disabled source stays silent, as in Unity.
-        public void Play() { if (enabled) Show("plays " + clip.name); }
-        public void PlayOneShot(AudioClip clip) { if (enabled) Show("plays " + clip.name + " once"); }
-        public void Stop() { Show("stops"); }
-    }
+public class AudioSource : Behaviour
+{
+    public AudioClip clip;
 
-    public class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    // A disabled source stays silent.
+    public void Play() { if (enabled) Show("plays " + clip.name); }
+    public void PlayOneShot(AudioClip clip) { if (enabled) Show("plays " + clip.name + " once"); }
+    public void Stop() => Show("stops");
+}
 
-    public class TextAsset : Object
-    {
-        public string text;
-    }
+public class ParticleSystem : Component
+{
+    public void Play() => Show("particles play");
+}
 
-    public class ParticleSystem : Component
-    {
-        public void Play() { Show("particles play"); }
-    }
+public class Rigidbody2D : Component
+{
+    public Vector2 velocity;
+}
 
-    public class SpriteRenderer : Behaviour { }
-    public class Collider2D : Behaviour { }
+public class AudioClip : Object
+{
+    public float length { get; internal set; }
+}
 
-    public class Rigidbody2D : Component
-    {
-        public Vector2 velocity;
-    }
+public class TextAsset : Object
+{
+    public string text;
+}
 
-    public class Collision2D
-    {
-        public ContactPoint2D[] contacts;
-    }
+public class Collision2D
+{
+    public ContactPoint2D[] contacts;
+}
 
-    public struct ContactPoint2D
-    {
-        public Vector2 normal;
-    }
+public struct ContactPoint2D
+{
+    public Vector2 normal;
+}
 
-    public struct Vector2
-    {
-        public float x, y;
-        public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public float sqrMagnitude { get { return x * x + y * y; } }
+public struct Vector2
+{
+    public float x, y;
+    public Vector2(float x, float y) { this.x = x; this.y = y; }
+    public float sqrMagnitude => x * x + y * y;
+    public static float SignedAngle(Vector2 from, Vector2 to) => (float)(Math.Atan2(from.x * to.y - from.y * to.x, from.x * to.x + from.y * to.y) * 180 / Math.PI);
+    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+}
 
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            return (float)(Math.Atan2(from.x * to.y - from.y * to.x, from.x * to.x + from.y * to.y) * 180 / Math.PI);
-        }
+public struct Vector3
+{
+    public float x, y, z;
+    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    public static Vector3 zero => new Vector3();
+    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
+}
 
-        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-    }
+public struct Quaternion
+{
+    public static Quaternion identity => new Quaternion();
+}
 
-    public struct Vector3
-    {
-        public float x, y, z;
-        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
-        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z); }
-    }
+public class Coroutine
+{
+    // An Invoke has an action, a coroutine a routine; name is the method it was started by.
+    internal MonoBehaviour owner;
+    internal string name;
+    internal IEnumerator routine;
+    internal Action action;
+    internal float due;
+    internal int frame;
+    internal bool stopped;
+}
 
-    public struct Quaternion
-    {
-        public static Quaternion identity { get { return new Quaternion(); } }
-    }
+public class WaitForSeconds
+{
+    internal readonly float seconds;
+    public WaitForSeconds(float seconds) { this.seconds = seconds; }
+}
 
-    public class Coroutine
-    {
-        internal MonoBehaviour owner;
-        internal string name;
-        internal IEnumerator routine;
-        internal Action action;
-        internal float due;
-        internal int frame;
-        internal bool stopped;
-    }
+public class WaitForFixedUpdate { }
 
-    public class WaitForSeconds
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
+public class AsyncOperation
+{
+    public bool isDone { get; internal set; }
+}
 
-    public class WaitForFixedUpdate { }
+[AttributeUsage(AttributeTargets.Field)]
+public class SerializeField : Attribute { }
 
-    public class AsyncOperation
-    {
-        public bool isDone { get; internal set; }
-    }
+public enum KeyCode { R }
+public enum SystemLanguage { English, Russian, Unknown }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
+public static class Application
+{
+    // From LANG: ru... is Russian, en... English, anything else Unknown.
+    private static string Lang => Environment.GetEnvironmentVariable("LANG") ?? "";
+    public static SystemLanguage systemLanguage => Lang.StartsWith("ru") ? SystemLanguage.Russian : Lang.StartsWith("en") ? SystemLanguage.English : SystemLanguage.Unknown;
+}
 
-    public enum KeyCode { R }
+public static class Time
+{
+    public static float time { get; internal set; }
+    public static int frameCount { get; internal set; }
+}
 
-    public enum SystemLanguage { English, Russian, Unknown }
+public static class Input
+{
+    internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+    public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+}
 
-    public static class Application
-    {
-        /// <summary>Read from LANG: ru... is Russian, en... English, anything else Unknown.</summary>
-        public static SystemLanguage systemLanguage
-        {
-            get
-            {
-                string lang = Environment.GetEnvironmentVariable("LANG") ?? "";
-                return lang.StartsWith("ru") ? SystemLanguage.Russian : lang.StartsWith("en") ? SystemLanguage.English : SystemLanguage.Unknown;
-            }
-        }
-    }
+public static class Debug
+{
+    public static void Log(object message) => Console.WriteLine("log: " + message);
+}
 
-    public static class Time
-    {
-        public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
-    }
-
-    public static class Input
-    {
-        internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-    }
-
-    public static class Debug
-    {
-        public static void Log(object message) { Engine.Print("log: " + message); }
-    }
-
-    public static class Random
-    {
-        private static readonly System.Random random = new System.Random();
-        public static int Range(int min, int max) { return random.Next(min, max); }
-    }
+public static class Random
+{
+    private static readonly System.Random random = new System.Random();
+    public static int Range(int min, int max) => random.Next(min, max);
 }
