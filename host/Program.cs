@@ -55,6 +55,7 @@ public static class Program
     public static void Handle(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return;
         try
         {
             if (Enum.IsDefined(typeof(KeyCode), words[0]))
@@ -64,7 +65,8 @@ public static class Program
             }
             Match match = Regex.Match(words[0], @"^(\w+)(?:#(\d+))?\.(\w+)$");
             Type type = Type.GetType(match.Groups[1].Value);
-            Object target = Object.FindObjectsOfType(type)[match.Groups[2].Success ? int.Parse(match.Groups[2].Value) : 0];
+            Object target = Object.FindObjectsOfType(type).ElementAtOrDefault(match.Groups[2].Success ? int.Parse(match.Groups[2].Value) : 0)
+                ?? throw new ArgumentException("no such live object");
             MethodInfo method = type.GetMethod(match.Groups[3].Value);
             object[] args = method.GetParameters()
                 .Select(p => p.ParameterType == typeof(int) ? int.Parse(words[1]) : (object)Object.FindObjectsOfType(p.ParameterType)[int.Parse(words[1])])
