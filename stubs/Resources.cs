@@ -14,7 +14,11 @@ public static class Resources
 {
     private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-    public static T Load<T>(string path) where T : Object => Load(path) as T ?? (Load(path) as GameObject)?.GetComponent<T>();
+    public static T Load<T>(string path) where T : Object
+    {
+        Object asset = Load(path);
+        return asset as T ?? (asset as GameObject)?.GetComponent<T>();
+    }
 
     // path.json is a TextAsset, path.wav an AudioClip, path.prefab a GameObject template: a line
     // a component, "[child/]Type [field=path[,path]]...", each path naming a resource.
@@ -66,25 +70,29 @@ public static class Resources
     }
 }
 
-// Kept in playerprefs.json beside the program, written on every change.
+// Read once from playerprefs.json beside the program, written back on every change.
 public static class PlayerPrefs
 {
+    private static Dictionary<string, int> _prefs;
     private static string FilePath => Path.Combine(AppContext.BaseDirectory, "playerprefs.json");
 
-    private static Dictionary<string, int> Read() => File.Exists(FilePath)
+    private static Dictionary<string, int> Prefs => _prefs ??= File.Exists(FilePath)
         ? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath))
         : new Dictionary<string, int>();
 
-    public static int GetInt(string key, int defaultValue = 0) => Read().TryGetValue(key, out int value) ? value : defaultValue;
+    public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out int value) ? value : defaultValue;
 
     public static void SetInt(string key, int value)
     {
-        Dictionary<string, int> prefs = Read();
-        prefs[key] = value;
-        File.WriteAllText(FilePath, JsonSerializer.Serialize(prefs));
+        Prefs[key] = value;
+        File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs));
     }
 
-    public static void DeleteAll() => File.Delete(FilePath);
+    public static void DeleteAll()
+    {
+        _prefs = null;
+        File.Delete(FilePath);
+    }
 }
 
 public static class JsonUtility
