@@ -89,10 +89,10 @@ public class GameManager : MonoBehaviour
 
     public void ActivateNextPlayer()
     {
-        ActivePlayer.Deactivate();
-
         if (!CanChangePlayer)
             return;
+
+        ActivePlayer.Deactivate();
 
         // Wraps around: with 3 players, index 2 goes to 0.
         _curIndex = (_curIndex + 1) % _players.Count;
