@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour
         _startSpawner = GetComponentInChildren<PlayersStartSpawner>();
         _cameraTargetPrefab = Resources.Load("CameraTarget") as GameObject;
         _beginDoor = GetComponentInChildren<BeginDoor>();
-        Instantiate((Resources.Load("ArrowToEnd") as GameObject));
+        Instantiate(Resources.Load("ArrowToEnd") as GameObject);
         
         // Looked up once. Key lookups below search this array by Key.Index.
         _keys = FindObjectsOfType<Key>();
@@ -64,7 +64,7 @@ public class GameManager : MonoBehaviour
 
     private void Start()
     {
-        _whitePanel = Instantiate((Resources.Load("WhitePanel") as GameObject), MainCanvas.Instance.transform).GetComponent<WhitePanel>();
+        _whitePanel = Instantiate(Resources.Load("WhitePanel") as GameObject, MainCanvas.Instance.transform).GetComponent<WhitePanel>();
         _whitePanel.Disappear();
         
 		// StartGame reads _currentLevelProgress, which only Initialize sets.
@@ -189,7 +189,7 @@ public class GameManager : MonoBehaviour
         {
             // Holds the view where the camera was while the death is shown.
             GameObject cameraTarget = Instantiate(_cameraTargetPrefab, Camera.main.transform.position, Quaternion.identity);
-            Destroy(cameraTarget.gameObject, PlayerDestroyShowTime + 3f);
+            Destroy(cameraTarget, PlayerDestroyShowTime + 3f);
             
             GameAudioManager.Instance.PlayNegative();
             RestartGame();
@@ -236,13 +236,13 @@ public class GameManager : MonoBehaviour
         _currentLevelProgress = _beginLevelProgress.Clone();
         // Restart timeline: 2 s showing the death, then 1 s to the door, then 1 s more before
         // players spawn.
-        Invoke("_TranstionToBeginDoor", PlayerDestroyShowTime);
+        Invoke("_TransitionToBeginDoor", PlayerDestroyShowTime);
         GameAudioManager.Instance.PlayGameRestart();
         
         GameMusicManager.Instance.StopMusic();
     }
     
-    private void _TranstionToBeginDoor()
+    private void _TransitionToBeginDoor()
     {
         GetComponentInChildren<CameraTarget>().Activate();
         Invoke("StartGame", TransitionToBeginDoorTime);

@@ -21,7 +21,7 @@ public class PlayerAnimationManager : MonoBehaviour
         _body = GetComponent<Rigidbody2D>();
         _stickingBehaviour = GetComponent<StickingBehaviour>();
 
-        _playerActivateWave = Instantiate((Resources.Load("Effects/Player/Player_activate_wave") as GameObject))
+        _playerActivateWave = Instantiate(Resources.Load("Effects/Player/Player_activate_wave") as GameObject)
             .GetComponent<ParticleSystem>();
         // Parented so the wave follows the player.
         _playerActivateWave.transform.parent = transform;
