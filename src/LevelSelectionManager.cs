@@ -90,9 +90,9 @@ public class LevelSelectionManager : MonoBehaviour
         var levels = GameData.Instance.Stages[StageNumber].Levels;
         for (int i = 0; i < levels.Count; i++)
         {
-            LevelUI img = Instantiate(asset, _levelsContainer.transform);
-            img.Initialize(StageNumber, i, levels[i].KeysNumber);
-            levelUIs.Add(img);
+            LevelUI levelUI = Instantiate(asset, _levelsContainer.transform);
+            levelUI.Initialize(StageNumber, i, levels[i].KeysNumber);
+            levelUIs.Add(levelUI);
         }
     }
 

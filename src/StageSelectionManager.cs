@@ -14,7 +14,7 @@ public class StageSelectionManager : MonoBehaviour
     public RectTransform ProgressValue;
 
     public int CurrentStageNumber { get; private set; }
-	public StageUI CurrentStage { get { return stages[CurrentStageNumber]; } private set { } }
+	public StageUI CurrentStage { get { return stages[CurrentStageNumber]; } }
 
     private StageUI[] stages;
     private WhitePanel _whitePanel;
@@ -118,7 +118,7 @@ public class StageSelectionManager : MonoBehaviour
         StageNameText.text = LocalizationManager.Instance.GetLocalizedValue("stage_title") + " " + (CurrentStageNumber + 1);
         // The bar shows keys found over all keys in the stage: 3 of 12 gives an x scale of 0.25.
         ProgressValue.localScale = new Vector3(((float) PlayerData.Instance.GetStageProgress(CurrentStageNumber).KeysCount /
-                                                (float) GameData.Instance.Stages[CurrentStageNumber].Levels
+                                                GameData.Instance.Stages[CurrentStageNumber].Levels
                                                     .Sum(x => x.KeysNumber)), 1, 1);
     }
 }
