@@ -89,8 +89,7 @@ public class GameMusicManager : MonoBehaviour
 
     public void PlayMusicFromBeginning()
     {
-        AudioClip clip = _GetRandomClip();
-        musicSource.clip = clip;
+        musicSource.clip = _GetRandomClip();
         musicSource.Play();
         // Started by name so StopCoroutine("PlayMusicInvoked") can stop it.
         StartCoroutine("PlayMusicInvoked");
@@ -120,8 +119,6 @@ public class GameMusicManager : MonoBehaviour
     private AudioClip _GetRandomClip()
     {
         // The int overload excludes the maximum. An empty clip list makes the indexing throw.
-        var randomIndex = Random.Range(0, _currentClips.Length);
-        var randomClip = _currentClips[randomIndex];
-        return randomClip;
+        return _currentClips[Random.Range(0, _currentClips.Length)];
     }
 }
