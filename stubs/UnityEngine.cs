@@ -56,7 +56,6 @@ public sealed class GameObject : Object
         foreach (Type type in components) AddComponent(type);
     }
 
-    public GameObject gameObject => this;
     public Transform transform => (Transform)components[0];
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
     public T[] GetComponents<T>() => components.OfType<T>().ToArray();
